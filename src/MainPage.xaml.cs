@@ -1,6 +1,7 @@
 using System;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Navigation;
 
 namespace GIFPlayerSample
 {
@@ -12,6 +13,8 @@ namespace GIFPlayerSample
         public MainPage() => InitializeComponent();
 
         private void WebBrowser_Click(object sender, RoutedEventArgs e) => Frame.Navigate(typeof(WebBrowserPage), Gif.Source);
+
+        protected override void OnNavigatedFrom(NavigationEventArgs e) => Gif.IsAnimating = false;
 
         private void InitializeComponent() => Application.LoadComponent(this, new Uri("ms-appx:///MainPage.xaml"));
     }

@@ -20,7 +20,7 @@ namespace Windows.UI.Xaml
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
     public delegate void ApplicationInitializationCallback(ApplicationInitializationCallbackParams p);
     public class ApplicationInitializationCallbackParams { }
-    public class RoutedEventArgs : EventArgs { }
+    public class RoutedEventArgs { }
     public class UIElement : DependencyObject { }
     public class FrameworkElement : UIElement { }
 
@@ -228,7 +228,7 @@ namespace Windows.UI.Xaml.Navigation
 {
     public enum NavigationMode { New, Back }
 
-    public class NavigationEventArgs : EventArgs
+    public class NavigationEventArgs
     {
         public NavigationEventArgs(object parameter, NavigationMode navigationMode) => (Parameter, NavigationMode) = (parameter, navigationMode);
         public object Parameter { get; }

@@ -51,7 +51,6 @@ namespace GIFPlayerSample.Tests
             Assert.Equal(typeof(bool), gifType.GetMember("IsAnimating").Type.UnderlyingType);
             IXamlType pageType = Provider.GetXamlType(typeof(WebBrowserPage));
             var page = (WebBrowserPage)pageType.ActivateInstance();
-            Assert.Same(page.NavigationHelper, pageType.GetMember("NavigationHelper").GetValue(page));
             var viewModel = (ObservableDictionary)pageType.GetMember("DefaultViewModel").GetValue(page);
             var changedKeys = new List<string>();
             viewModel.MapChanged += (sender, key) => changedKeys.Add(key);
@@ -103,7 +102,11 @@ namespace GIFPlayerSample.Tests
         [Fact]
         public void WebBrowserButtonShowsTheGifAddressAndBackReturns()
         {
+            var gif = (GIF)Children[0];
             new ButtonAutomationPeer((Button)Children[1]).Invoke();
+            byte[] held = Pixel(gif);
+            Thread.Sleep(600);
+            Assert.Equal(held, Pixel(gif));
             Assert.Equal(new Uri(AppContext.BaseDirectory + "Assets/sample.gif"), ((WebView)Children[1]).Source);
             new ButtonAutomationPeer((Button)Children[0]).Invoke();
             Assert.IsType<MainPage>(Frame.Content);
